@@ -21,6 +21,7 @@ namespace LoginApp
         private System.Windows.Threading.DispatcherTimer _youtubeCheckTimer;
         private string currentVersion = "1.1.0";
         private bool isScanning = false;  // Флаг для остановки сканирования
+        private int scanNumber = 0;  // Номер текущего сканирования
 
 
         public NewWindow()
@@ -279,6 +280,7 @@ namespace LoginApp
                 if (ServiceExists(serviceName))
                 {
                     CmdWindow.AppendText("Сервис уже существует. Удаляем старый сервис...\n");
+                    ExecuteCommand($"net stop {serviceName}");
                     ExecuteCommand($"sc delete {serviceName}");
                 }
 
@@ -397,24 +399,25 @@ namespace LoginApp
         {
             try
             {
-                var process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("cmd.exe", $"/c {command}")
+                using (var process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("cmd.exe", $"/c {command}")
                 {
                     RedirectStandardOutput = true,
                     RedirectStandardError = true,
                     UseShellExecute = false,
                     CreateNoWindow = true
-                });
-
-                process.WaitForExit();
-                var output = process.StandardOutput.ReadToEnd();
-                var error = process.StandardError.ReadToEnd();
-
-                return new CommandResult
+                }))
                 {
-                    ExitCode = process.ExitCode,
-                    Output = output,
-                    Error = error
-                };
+                    process.WaitForExit();
+                    var output = process.StandardOutput.ReadToEnd();
+                    var error = process.StandardError.ReadToEnd();
+
+                    return new CommandResult
+                    {
+                        ExitCode = process.ExitCode,
+                        Output = output,
+                        Error = error
+                    };
+                }
             }
             catch (Exception ex)
             {
@@ -558,7 +561,7 @@ namespace LoginApp
                 string latestVersion = await GetLatestVersionFromFirebaseAsync();
 
                 // Сравнение версий
-                if (string.Compare(latestVersion, currentVersion) > 0)
+                if (new Version(latestVersion) > new Version(currentVersion))
                 {
                     ShowMessage($"Доступна новая версия {latestVersion}!");
                     this.Dispatcher.Invoke(() =>
@@ -591,8 +594,11 @@ namespace LoginApp
 
             this.Dispatcher.Invoke(() =>
             {
-                UpdateMessageText.Visibility = Visibility.Collapsed;
-                UpdateMessageText.Text = "";
+                if (UpdateMessageText.Text == message)
+                {
+                    UpdateMessageText.Visibility = Visibility.Collapsed;
+                    UpdateMessageText.Text = "";
+                }
             });
         }
 
@@ -754,6 +760,7 @@ namespace LoginApp
         {
             // Показываем кнопку "Остановить сканирование"
             isScanning = true;
+            int scan = ++scanNumber;
             ScanButton.Visibility = Visibility.Collapsed;
             StopScanButton.Visibility = Visibility.Visible;
 
@@ -763,10 +770,10 @@ namespace LoginApp
                 CmdWindow.AppendText("=====================================================\n");
                 CmdWindow.AppendText("Начало сканирования для проверки доступности YouTube и Discord...\n");
 
-                while (isScanning)  // Проверяем флаг, чтобы продолжить или остановить сканирование
+                while (isScanning && scan == scanNumber)  // Проверяем флаг, чтобы продолжить или остановить сканирование
                 {
                     // Проверяем, что флаг сканирования не сброшен
-                    if (!isScanning) break;
+                    if (!isScanning || scan != scanNumber) break;
 
                     // Проверка доступности YouTube
                     await CheckYouTubeAccess();
@@ -774,7 +781,7 @@ namespace LoginApp
                     bool isYouTubeAccessible = YouTubeStatusIndicator.Fill == Brushes.Green;
 
                     // Проверка доступности Discord
-                    if (!isScanning) break;
+                    if (!isScanning || scan != scanNumber) break;
                     await CheckDiscordAccess();
 
                     bool isDiscordAccessible = DiscordStatusIndicator.Fill == Brushes.Green;
@@ -790,13 +797,13 @@ namespace LoginApp
                         CmdWindow.AppendText("YouTube или Discord недоступны. Переустановка обхода...\n");
 
                         // Проверяем флаг перед действиями
-                        if (!isScanning) break;
+                        if (!isScanning || scan != scanNumber) break;
 
                         // Переустановка обхода
                         await DeleteBypassAsync();
                         await Task.Delay(1000);
 
-                        if (!isScanning) break;
+                        if (!isScanning || scan != scanNumber) break;
                         await InstallBypassAsync();
                     }
 
@@ -812,7 +819,10 @@ namespace LoginApp
             }
             finally
             {
-                StopScanning();  // Автоматически останавливаем сканирование в конце
+                if (scan == scanNumber)
+                {
+                    StopScanning();  // Автоматически останавливаем сканирование в конце
+                }
             }
         }
 
