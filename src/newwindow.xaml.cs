@@ -260,7 +260,7 @@ namespace LoginApp
         private async Task InstallBypassAsync()
         {
             string serviceName = "zapret";
-            string filePath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "bin");
+            string folderPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "bin");
 
             try
             {
@@ -271,7 +271,7 @@ namespace LoginApp
                 }
 
                 // Проверка наличия файлов winws, list-general и ipset-discord
-                if (!VerifyFilesExist(filePath))
+                if (!VerifyFilesExist(folderPath))
                 {
                     throw new InvalidOperationException("Отсутствуют необходимые файлы.");
                 }
@@ -289,17 +289,17 @@ namespace LoginApp
                 CmdWindow.AppendText("Создание нового сервиса...\n");
                 CmdWindow.AppendText("=====================================================\n");
                 string binaryOptions = $"--wf-tcp=80,443 --wf-udp=443,50000-50100 " +
-                                   $"--filter-udp=443 --hostlist=\"{filePath}\\list-general.txt\" " +
-                                   $"--dpi-desync=fake --dpi-desync-repeats=6 --dpi-desync-fake-quic=\"{filePath}\\quic_initial_www_google_com.bin\" --new " +
-                                   $"--filter-udp=50000-50100 --ipset=\"{filePath}\\ipset-discord.txt\" " +
+                                   $"--filter-udp=443 --hostlist=\"{folderPath}\\list-general.txt\" " +
+                                   $"--dpi-desync=fake --dpi-desync-repeats=6 --dpi-desync-fake-quic=\"{folderPath}\\quic_initial_www_google_com.bin\" --new " +
+                                   $"--filter-udp=50000-50100 --ipset=\"{folderPath}\\ipset-discord.txt\" " +
                                    $"--dpi-desync=fake --dpi-desync-any-protocol --dpi-desync-cutoff=d3 --dpi-desync-repeats=6 --new " +
-                                   $"--filter-tcp=80 --hostlist=\"{filePath}\\list-general.txt\" " +
+                                   $"--filter-tcp=80 --hostlist=\"{folderPath}\\list-general.txt\" " +
                                    $"--dpi-desync=fake,split2 --dpi-desync-autottl=2 --dpi-desync-fooling=md5sig --new " +
-                                   $"--filter-tcp=443 --hostlist=\"{filePath}\\list-general.txt\" " +
+                                   $"--filter-tcp=443 --hostlist=\"{folderPath}\\list-general.txt\" " +
                                    $"--dpi-desync=fake,split --dpi-desync-autottl=2 --dpi-desync-repeats=6 " +
-                                   $"--dpi-desync-fooling=badseq --dpi-desync-fake-tls=\"{filePath}\\tls_clienthello_www_google_com.bin\"";
+                                   $"--dpi-desync-fooling=badseq --dpi-desync-fake-tls=\"{folderPath}\\tls_clienthello_www_google_com.bin\"";
 
-                string serviceCreationCommand = $"sc create {serviceName} binPath= \"{filePath}\\winws.exe {binaryOptions}\" DisplayName= \"{serviceName}\" start= auto";
+                string serviceCreationCommand = $"sc create {serviceName} binPath= \"{folderPath}\\winws.exe {binaryOptions}\" DisplayName= \"{serviceName}\" start= auto";
 
                 // Выполняем команду создания сервиса
                 var result = await Task.Run(() => ExecuteCommand(serviceCreationCommand));
@@ -657,13 +657,13 @@ namespace LoginApp
         {
             try
             {
-                string filePath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "bin");
-                string txtFilePath = System.IO.Path.Combine(filePath, "list-general.txt");
+                string folderPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "bin");
+                string txtFilePath = System.IO.Path.Combine(folderPath, "list-general.txt");
 
                 // Убедимся, что папка существует
-                if (!Directory.Exists(filePath))
+                if (!Directory.Exists(folderPath))
                 {
-                    Directory.CreateDirectory(filePath);
+                    Directory.CreateDirectory(folderPath);
                 }
 
                 // Получаем URL из текстового поля
