@@ -692,7 +692,7 @@ namespace LoginApp
                 CmdWindow.AppendText("=====================================================\n");
 
                 CmdWindow.AppendText("=====================================================\n");
-                CmdWindow.AppendText($"Переустановите обход.\n");
+                CmdWindow.AppendText("Переустановите обход.\n");
                 CmdWindow.AppendText("=====================================================\n");
             }
             catch (Exception ex)
